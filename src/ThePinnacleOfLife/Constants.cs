@@ -1,0 +1,46 @@
+namespace ThePinnacleOfLife {
+    public enum DialogDir {
+        Left,
+        Right,
+        Top,
+        Bottom,
+        Mid,
+    }
+
+
+    /// <summary>
+    /// None comes first, so a freshly defaulted cell status is None, not Empty.
+    /// </summary>
+    public enum GameCellStatus {
+        None,
+        Empty,
+        Preset,
+        Placed,
+        Precycle
+    }
+
+    /// <summary>
+    /// NoneMerge is a separate member from None, which is the default value.
+    /// </summary>
+    public enum MergeType {
+        None,
+        BaseMerge,
+        Recycle,
+        EnsureMerge,
+        AllMerge,
+
+        NoneMerge,
+    }
+
+    public enum PropType {
+        None,
+        Undo,
+        ReplacePreview
+    }
+
+    public enum ShowType {
+        None,
+        Clone,
+        Mask,
+    }
+}
