@@ -35,6 +35,18 @@ public partial class HGMemoary_Box
     /// <summary>
     /// Hands out the raw pointer; it becomes invalid after any check_enough that grows the buffer.
     /// </summary>
+    /// <summary>
+    /// Frees the native block, if any, and leaves the box empty.
+    /// </summary>
+    public void clear()
+    {
+        if (_ptr != IntPtr.Zero)
+        {
+            Marshal.FreeHGlobal(_ptr);
+            _ptr = IntPtr.Zero;
+        }
+        _size = 0;
+    }
     public static implicit operator IntPtr(HGMemoary_Box box)
     {
         return box._ptr;

@@ -84,9 +84,9 @@ namespace ThePinnacleOfLife
             return Utility.Text.Format("Assets/{0}.prefab", path);
         }
 
-        public static string GetImageAssetName(string path, string suffix = "png")
+        public static string GetImageAssetName(string path, string extension = "png")
         {
-            return Utility.Text.Format("Assets/{0}.{1}", path, suffix);
+            return Utility.Text.Format("Assets/{0}.{1}", path, extension);
         }
 
         /// <summary>

@@ -38,6 +38,23 @@ namespace ThePinnacleOfLife {
         ReplacePreview
     }
 
+    /// <summary>
+    /// Card types by TypeID in Type.csv.
+    /// </summary>
+    public enum CardType {
+        Job = 1,
+        Love = 4,
+        OppositeSex = 5,
+    }
+
+    /// <summary>
+    /// Where a guide step's TargetPath points: "row&col" on the game grid, or a path under the UI root.
+    /// </summary>
+    public enum TargetType {
+        GameGrid,
+        GameUI,
+    }
+
     public enum ShowType {
         None,
         Clone,

@@ -558,7 +558,7 @@ namespace ThePinnacleOfLife
             }
             // A recycle card cannot be put on an empty cell. It only works on placed cards,
             // through ClickOnPlacedCell.
-            if (configType.Function == (int)MergeType.RecycleMerge)
+            if (configType.Function == (int)MergeType.Recycle)
             {
                 return;
             }
@@ -798,7 +798,7 @@ namespace ThePinnacleOfLife
                 }
                 // Only a recycle card in the preview puts a placed card into recycle preview. A
                 // second click on that cell in ClickOnPrecycleCell removes it.
-                if(recycleType.Function == (int)MergeType.RecycleMerge)
+                if(recycleType.Function == (int)MergeType.Recycle)
                 {
                     SetRecycleCellPreview(mapCell);
 
