@@ -280,18 +280,17 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
     }
 
+    /// <summary>Writes to the standard error, so that standard output stays the host's screen.</summary>
     public static class Debug
     {
-        public static bool Quiet { get; set; }
-
         public static void Log(object message)
         {
-            if (!Quiet) Console.WriteLine(message);
+            Console.Error.WriteLine(message);
         }
 
         public static void LogWarning(object message)
         {
-            if (!Quiet) Console.WriteLine("Warning: " + message);
+            Console.Error.WriteLine("Warning: " + message);
         }
 
         public static void LogError(object message)

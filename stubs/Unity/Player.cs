@@ -41,6 +41,14 @@ namespace UnityEngine
             Time.frameCount++;
         }
 
+        /// <summary>Blocks until the requests that coroutines wait on are done (at most the timeout).</summary>
+        public static void AwaitRequests(int timeoutMilliseconds = 10000)
+        {
+            DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
+            while (DateTime.UtcNow < end && coroutines.Exists(co => co.waiting is WWW www && !www.isDone))
+                System.Threading.Thread.Sleep(1);
+        }
+
         /// <summary>Destroys every object, for a new scene.</summary>
         public static void Reset()
         {
