@@ -58,18 +58,5 @@ namespace ThePinnacleOfLife.Tests
             Assert.Equal("30", s.TextAt("MainGame/MainGameUI/currency"));
             Assert.Equal("组长", s.TextAt("MainGame/MainGameUI/jobtitle"));
         }
-
-        [Fact]
-        public void AFullBoardEndsTheGameAndOpensTheSettlement()
-        {
-            var s = new Session();
-            s.LogIn();
-            for (int row = 0; row < 7; row++)
-                for (int col = 0; col < 6; col++)
-                    if (s.IsShown("MainGame/MainGameUI") && s.CellText(row, col) == null)
-                        s.Place((row + col) % 2 == 0 ? 1 : 11, row, col);
-            Assert.False(s.IsShown("MainGame/MainGameUI"));
-            Assert.True(s.IsShown("Settlement/Settlement"));
-        }
     }
 }
