@@ -68,6 +68,23 @@ namespace ThePinnacleOfLife.Tests
             Do("type MainGame/MainGameUI/InputField " + rescId, "click " + Cell(row, col), "click " + Cell(row, col));
         }
 
+        /// <summary>The first cell that shows the text, as (row, col); (-1, -1) when none does.</summary>
+        public (int row, int col) FindCard(string text)
+        {
+            for (int row = 0; row < 7; row++)
+                for (int col = 0; col < 6; col++)
+                    if (CellText(row, col) == text) return (row, col);
+            return (-1, -1);
+        }
+
+        public string Score => TextAt("MainGame/MainGameUI/currency");
+
+        public string Title => TextAt("MainGame/MainGameUI/jobtitle");
+
+        public string Preview => TextAt("MainGame/MainGameUI/FactionArea/PreviewItem/CellItem/Text");
+
+        public string TipsText => TextAt(Tips + "Content");
+
         /// <summary>A free cell away from the first-love and opposite-sex cards (columns 1 and 4).</summary>
         public static readonly int[] SafeCols = { 0, 2, 3, 5 };
     }

@@ -83,4 +83,35 @@ namespace UnityEngine.UI
     public class VerticalLayoutGroup : MonoBehaviour
     {
     }
+
+    /// <summary>Lays its active children out left to right in rows of constraintCount cells.</summary>
+    public class GridLayoutGroup : MonoBehaviour
+    {
+        [SerializeField]
+        private Vector2 m_CellSize = new Vector2(100, 100);
+
+        [SerializeField]
+        private int m_ConstraintCount = 1;
+
+        private void Start()
+        {
+            SetLayout();
+        }
+
+        private void Update()
+        {
+            SetLayout();
+        }
+
+        private void SetLayout()
+        {
+            int i = 0;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf) continue;
+                child.localPosition = new Vector3((i % m_ConstraintCount + 0.5f) * m_CellSize.x, -(i / m_ConstraintCount + 0.5f) * m_CellSize.y);
+                i++;
+            }
+        }
+    }
 }
