@@ -91,6 +91,30 @@ namespace ThePinnacleOfLife.Tests
         }
 
         [Fact]
+        public void TheLoopListRebindsItsCellsWhenTheRankingScrolls()
+        {
+            var s = new Session(server: url);
+            s.LogIn();
+            for (int i = 0; i < 20; i++)
+                Upload(s, "p" + i, "P" + i, 1, 1000 - i);
+            s.Do("click MainGame/MainGameUI/AddBtn", "click MainGame/MainGameUI/FunctionWindow/Ranking", "wait 0.3");
+            const string rows = "MainGame/RankingUI/Scroll View/LoopScrollView";
+            Assert.Equal(12, s.Host.Find(rows).transform.childCount);
+            Assert.Null(s.Host.Find(rows + "/12"));
+
+            var content = (UnityEngine.RectTransform)s.Host.Find(rows).transform;
+            content.anchoredPosition = new UnityEngine.Vector2(0, 500);
+            s.Host.Find("MainGame/RankingUI/Scroll View").GetComponent<UnityEngine.UI.ScrollRect>().onValueChanged.Invoke(content.anchoredPosition);
+            Assert.Null(s.Host.Find(rows + "/0"));
+            Assert.Equal("No.16", s.TextAt(rows + "/15/Rank"));
+            Assert.Equal("P15", s.TextAt(rows + "/15/Name"));
+
+            content.anchoredPosition = new UnityEngine.Vector2(0, 5000);
+            s.Host.Find("MainGame/RankingUI/Scroll View").GetComponent<UnityEngine.UI.ScrollRect>().onValueChanged.Invoke(content.anchoredPosition);
+            Assert.Equal(1100, content.anchoredPosition.y);
+        }
+
+        [Fact]
         public void AFullBoardEndsTheGameAndTheSettlementShowsTheRank()
         {
             var s = new Session(server: url);
