@@ -159,7 +159,7 @@ namespace ThePinnacleOfLife.Host
                     break;
                 }
             }
-            data.pointerCurrentRaycast = new RaycastResult { gameObject = hit, screenPosition = data.position };
+            data.pointerCurrentRaycast = new RaycastResult { gameObject = hit };
             ExecuteEvents.Execute(ExecuteEvents.GetEventHandler<IPointerDownHandler>(hit) ?? hit, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(ExecuteEvents.GetEventHandler<IPointerUpHandler>(hit) ?? hit, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(ExecuteEvents.GetEventHandler<IPointerClickHandler>(hit) ?? hit, data, ExecuteEvents.pointerClickHandler);

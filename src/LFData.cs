@@ -67,7 +67,6 @@ public class LFData : IEnumerable<KeyValuePair<string, LFData>>
     public static implicit operator LFData(string value) => value == null ? new LFData() : new LFData { kind = Kind.String, stringValue = value };
 
     public static explicit operator int(LFData data) => (int)data.asLong();
-    public static explicit operator long(LFData data) => data.asLong();
     public static explicit operator double(LFData data) => data.asDoubleStrict();
     public static explicit operator string(LFData data) => data.kind == Kind.Null ? null : data.asString();
 

@@ -210,12 +210,9 @@ namespace DG.Tweening
     {
         public bool IsPlaying { get; private set; }
 
-        public int RestartCount { get; private set; }
-
         public void DORestart(bool fromHere = false)
         {
             IsPlaying = true;
-            RestartCount++;
         }
 
         public void DOPause()

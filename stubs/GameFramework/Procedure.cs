@@ -11,8 +11,6 @@ namespace GameFramework.Fsm
 {
     public interface IFsm<T> where T : class
     {
-        T Owner { get; }
-
         FsmState<T> CurrentState { get; }
     }
 
@@ -44,17 +42,14 @@ namespace GameFramework.Fsm
     {
         private readonly Dictionary<Type, FsmState<T>> states = new Dictionary<Type, FsmState<T>>();
 
-        public Fsm(T owner, IEnumerable<FsmState<T>> states)
+        public Fsm(IEnumerable<FsmState<T>> states)
         {
-            Owner = owner;
             foreach (FsmState<T> state in states)
             {
                 this.states[state.GetType()] = state;
                 state.OnInit(this);
             }
         }
-
-        public T Owner { get; }
 
         public FsmState<T> CurrentState { get; private set; }
 
@@ -114,7 +109,7 @@ namespace UnityGameFramework.Runtime
                 List<ProcedureBase> procedures = new List<ProcedureBase>();
                 foreach (string typeName in m_AvailableProcedureTypeNames)
                     procedures.Add((ProcedureBase)Activator.CreateInstance(FindType(typeName)));
-                fsm = new Fsm<IProcedureManager>(this, procedures);
+                fsm = new Fsm<IProcedureManager>(procedures);
                 fsm.Start(FindType(m_EntranceProcedureTypeName));
                 return;
             }

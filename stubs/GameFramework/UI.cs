@@ -21,8 +21,6 @@ namespace UnityGameFramework.Runtime
     {
         public UIForm UIForm => GetComponent<UIForm>();
 
-        public bool Visible => gameObject.activeSelf;
-
         protected internal virtual void OnInit(object userData)
         {
         }
@@ -41,8 +39,6 @@ namespace UnityGameFramework.Runtime
         public int SerialId { get; internal set; }
 
         public string UIFormAssetName { get; internal set; }
-
-        public string UIGroupName { get; internal set; }
 
         public UIFormLogic Logic => GetComponent<UIFormLogic>();
 
@@ -132,7 +128,6 @@ namespace UnityGameFramework.Runtime
                 forms.Add(form);
             }
             form.SerialId = serialId;
-            form.UIGroupName = uiGroupName;
             form.transform.SetParent(groups.Find(g => g.Name == uiGroupName).Root, false);
             form.transform.SetAsLastSibling();
             form.gameObject.SetActive(true);

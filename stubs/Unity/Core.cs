@@ -147,11 +147,6 @@ namespace UnityEngine
         {
             return Player.StartCoroutine(this, routine);
         }
-
-        public void StopAllCoroutines()
-        {
-            Player.coroutines.RemoveAll(co => co.owner == this);
-        }
     }
 
     public sealed class Coroutine
@@ -204,11 +199,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture.name };
+            return new Sprite { texture = texture, name = texture.name };
         }
     }
 
@@ -246,7 +240,6 @@ namespace UnityEngine
                 }
                 return root;
             }
-            set { root = value; }
         }
 
         public static string dataPath => System.IO.Path.Combine(ProjectRoot, "Assets");
@@ -276,8 +269,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get; set; } = 0.1f;
         public static float unscaledDeltaTime => deltaTime;
-        public static float time { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     /// <summary>Writes to the standard error, so that standard output stays the host's screen.</summary>
@@ -286,11 +277,6 @@ namespace UnityEngine
         public static void Log(object message)
         {
             Console.Error.WriteLine(message);
-        }
-
-        public static void LogWarning(object message)
-        {
-            Console.Error.WriteLine("Warning: " + message);
         }
 
         public static void LogError(object message)

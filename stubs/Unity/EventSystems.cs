@@ -33,7 +33,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public Vector2 screenPosition;
     }
 
     public class PointerEventData : BaseEventData
@@ -64,7 +63,7 @@ namespace UnityEngine.EventSystems
             foreach (GameObject root in Player.Roots())
                 Collect(root, eventData.position, hits);
             for (int i = hits.Count - 1; i >= 0; i--)
-                raycastResults.Add(new RaycastResult { gameObject = hits[i], screenPosition = eventData.position });
+                raycastResults.Add(new RaycastResult { gameObject = hits[i] });
         }
 
         private static void Collect(GameObject go, Vector2 point, List<GameObject> hits)

@@ -37,8 +37,6 @@ namespace UnityEngine
                 else if (!(co.waiting is WWW www) || www.isDone) Step(co);
             }
             DG.Tweening.DOTween.Update(Time.deltaTime);
-            Time.time += Time.deltaTime;
-            Time.frameCount++;
         }
 
         /// <summary>Blocks until the requests that coroutines wait on are done (at most the timeout).</summary>

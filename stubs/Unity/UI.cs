@@ -39,13 +39,11 @@ namespace UnityEngine.UI
 
         private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public bool interactable { get; set; } = true;
-
         public ButtonClickedEvent onClick => m_OnClick;
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (interactable && enabled) m_OnClick.Invoke();
+            if (enabled) m_OnClick.Invoke();
         }
     }
 

@@ -22,7 +22,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : IDisposable
+    public class WWW
     {
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private readonly Task task;
@@ -33,7 +33,6 @@ namespace UnityEngine
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             task = Task.Run(async () =>
             {
                 try
@@ -52,16 +51,10 @@ namespace UnityEngine
             });
         }
 
-        public string url { get; }
-
         public bool isDone => task.IsCompleted;
 
         public string error { get; private set; }
 
         public string text { get; private set; }
-
-        public void Dispose()
-        {
-        }
     }
 }

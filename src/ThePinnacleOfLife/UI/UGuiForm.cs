@@ -3,13 +3,9 @@ using UnityGameFramework.Runtime;
 namespace ThePinnacleOfLife.UI
 {
     /// <summary>
-    /// Base of the game's forms: a UIFormLogic whose form can close itself.
+    /// Base of the game's forms; the forms close themselves through GameEntry.UI.
     /// </summary>
     public abstract class UGuiForm : UIFormLogic
     {
-        public void Close()
-        {
-            GameEntry.UI.CloseUIForm(this);
-        }
     }
 }
