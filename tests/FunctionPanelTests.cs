@@ -70,6 +70,9 @@ namespace ThePinnacleOfLife.Tests
             Assert.Equal("0", s.Score);
             Assert.NotEqual((-1, -1), s.FindCard("初恋女友"));
             Assert.NotEqual((-1, -1), s.FindCard("女朋友"));
+
+            s.Do("click MainGame/MainGameUI/PropBtn", "click MainGame/MainGameUI/PropWindow/PropGrid/#1", "click " + Session.Cell(6, 5));
+            Assert.StartsWith("当前位置不可合成，继续放置万能卡卡片", s.TipsText);
         }
 
         [Fact]

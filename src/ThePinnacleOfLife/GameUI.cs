@@ -1029,7 +1029,6 @@ namespace ThePinnacleOfLife
             private GameObject mWindowObj;
             private Button mBgCloseBtn;
             private Transform mPropGrid;
-            private bool hasInitPropItemFlag;
             public GameUIPropWindow(Transform mWindowRootTrans)
             {
                 mWindowObj = mWindowRootTrans.gameObject;
@@ -1039,16 +1038,12 @@ namespace ThePinnacleOfLife
                 // on the background.
                 mBgCloseBtn.onClick.RemoveAllListeners();
                 mBgCloseBtn.onClick.AddListener(CloseWindow);
-                hasInitPropItemFlag = false;
             }
 
             public void InitPropItems(Action<ConfigPropData> propItemCallback)
             {
-                //保证仅加载一次
-                if (hasInitPropItemFlag)
-                {
-                    return;
-                }
+                // Runs on every open, so the items call the current game's callback; CloneInner
+                // reuses the items made before.
                 var tempDict = ConfigProps.GetConfigPropList;
 
                 // One clone per configured prop, in the dictionary's enumeration order.
@@ -1059,7 +1054,6 @@ namespace ThePinnacleOfLife
                     // Each item is held only through the listener it adds to its button.
                     new GameUIPropItem(cloneList[tempIndex++], item.Value, propItemCallback);
                 }
-                hasInitPropItemFlag = true;
             }
 
             private void CloseWindow()
