@@ -80,6 +80,12 @@ namespace ThePinnacleOfLife.Tests
             Assert.NotNull(s.CellText(6, 5));
             Assert.NotEqual("万能卡", s.CellText(6, 5));
             Assert.NotEqual("吸尘器", s.CellText(6, 5));
+            Assert.NotEqual("40", s.Score);
+
+            s.Do("click MainGame/MainGameUI/PropBtn", "click MainGame/MainGameUI/PropWindow/PropGrid/#0");
+            Assert.Null(s.CellText(6, 5));
+            Assert.Equal("40", s.Score);
+            Assert.Equal("万能卡", s.Preview);
         }
     }
 }

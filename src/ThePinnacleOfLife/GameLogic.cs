@@ -609,9 +609,9 @@ namespace ThePinnacleOfLife
                              tempConfigTypeRescData = ConfigTypeRescs.GetData(randomNum);
                          }
                          mCachedSelectCell.ShowDataIndex = randomNum;
-                         GameEntry.PlayerAccount.AccountData.TotalScore += tempConfigTypeRescData.Score;
 
                          DoCellMerge();
+                         GameEntry.PlayerAccount.AccountData.TotalScore += tempConfigTypeRescData.Score;
                          CheckEnsureMergeCells();
                          mGameUI.RefreshMapCellShow(mCachedSelectCell);
                          mGameUI.RefreshPlayerAccountDataShow(true, mCachedSelectCell);
