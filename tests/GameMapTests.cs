@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ThePinnacleOfLife.Tests
 {
-    /// <summary>GameMap's merge rules on the shipped tables.</summary>
+    /// <summary>GameMap's merge rules and the tables' rules, on the shipped tables.</summary>
     public class GameMapTests
     {
         public GameMapTests()
@@ -67,6 +67,33 @@ namespace ThePinnacleOfLife.Tests
             map.FindCell(6, 5).ResetMapCell();
             Assert.False(map.CheckGameOver());
             Assert.Same(map.FindCell(6, 5), map.FindRandomEmptyCell());
+        }
+
+        [Fact]
+        public void TheSettlementTextFollowsTheVehicleAndHouseLevels()
+        {
+            Assert.Equal("经理，有车有房，人生赢家", ConfigSettlements.GetAchievementStr(4, 13, 23));
+            Assert.Equal("经理，还差一点，继续努力", ConfigSettlements.GetAchievementStr(4, 13, 0));
+            Assert.Equal("经理，一无所有，从头再来", ConfigSettlements.GetAchievementStr(4, 12, 22));
+        }
+
+        [Fact]
+        public void ALoaderReportsABadRowAndKeepsTheRowsBeforeIt()
+        {
+            try
+            {
+                Assert.Equal("GenerateID=1 is repeated",
+                    ConfigProps.LoadConfig("GenerateID,Name,UseType,TypeRescID,Icon\n1,a,1,0,x\n1,b,2,0,y\n"));
+                Assert.Equal("a", ConfigProps.GetData(1).Name);
+                Assert.NotNull(ConfigTypes.LoadConfig("TypeID,Name,Merge,IconBG,Function\n1,a,x,1|b,1\n"));
+                Assert.NotNull(ConfigGuides.LoadConfig("StepID\n1\n"));
+            }
+            finally
+            {
+                var config = new GameObject("config").AddComponent<GameConfigComponent>();
+                config.LoadCSVData();
+                ConfigGuides.LoadConfig(config.LoadTextAsset("CSV/Guide"));
+            }
         }
     }
 }
