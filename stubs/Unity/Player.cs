@@ -187,7 +187,7 @@ namespace UnityEngine
             foreach (Component c in source.components)
                 if (!(c is Transform)) map[c] = copy.AddComponent(c.GetType());
             foreach (Transform child in source.transform.children)
-                ((GameObject)CopyTree(child.gameObject, map)).transform.SetParent(copy.transform, false);
+                CopyTree(child.gameObject, map).transform.SetParent(copy.transform, false);
             return copy;
         }
 
