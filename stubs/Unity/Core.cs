@@ -30,7 +30,6 @@ namespace UnityEngine
         public static void Destroy(Object obj)
         {
             if (obj is GameObject go) Player.DestroyTree(go);
-            else if (obj is Component c && !(c is Transform)) c.gameObject.RemoveComponent(c);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -42,10 +41,6 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         private bool activeSelfValue = true;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -88,13 +83,6 @@ namespace UnityEngine
             return c;
         }
 
-        internal void RemoveComponent(Component c)
-        {
-            if (c is MonoBehaviour mb && mb.awoken) Player.Send(mb, "OnDestroy");
-            c.destroyed = true;
-            components.Remove(c);
-        }
-
         public T GetComponent<T>()
         {
             foreach (Component c in components)
@@ -128,9 +116,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
     }
 
     public class Behaviour : Component
@@ -198,11 +183,9 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, name = texture.name };
+            return new Sprite { name = texture.name };
         }
     }
 

@@ -15,11 +15,6 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        [SerializeField]
-        private Sprite m_Sprite;
-
-        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-
         public Sprite overrideSprite { get; set; }
     }
 
