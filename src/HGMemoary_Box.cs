@@ -33,9 +33,6 @@ public partial class HGMemoary_Box
         }
     }
     /// <summary>
-    /// Hands out the raw pointer; it becomes invalid after any check_enough that grows the buffer.
-    /// </summary>
-    /// <summary>
     /// Frees the native block, if any, and leaves the box empty.
     /// </summary>
     public void clear()
@@ -47,6 +44,9 @@ public partial class HGMemoary_Box
         }
         _size = 0;
     }
+    /// <summary>
+    /// Hands out the raw pointer; it becomes invalid after any check_enough that grows the buffer.
+    /// </summary>
     public static implicit operator IntPtr(HGMemoary_Box box)
     {
         return box._ptr;

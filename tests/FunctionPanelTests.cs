@@ -20,6 +20,8 @@ namespace ThePinnacleOfLife.Tests
             s.Place(1, 2, 0);
             s.Place(11, 0, 3);
             s.Do("type MainGame/MainGameUI/InputField 21", "click MainGame/MainGameUI/FactionArea/chucun");
+            // The game is saved with the cleaner aimed at the bicycle.
+            s.Do("type MainGame/MainGameUI/InputField 30", "click " + Session.Cell(0, 3));
             s.Do("click MainGame/MainGameUI/AddBtn", "click " + Panel + "SaveButton");
             Assert.Equal("保存成功", s.TipsText);
             Assert.True(File.Exists(RecordFile(s)));
@@ -43,6 +45,10 @@ namespace ThePinnacleOfLife.Tests
             Assert.Equal("2", s.TextAt("MainGame/MainGameUI/FactionArea/chucun/countText"));
             Assert.Equal("小明", GameEntry.PlayerAccount.AccountData.Name);
             Assert.False(File.Exists(RecordFile(s)));
+            Assert.Equal("吸尘器", s.Preview);
+            s.Do("click " + Session.Cell(0, 3), "click " + Session.Cell(0, 3));
+            Assert.Null(s.CellText(0, 3));
+            Assert.Equal("30", s.Score);
         }
 
         [Fact]

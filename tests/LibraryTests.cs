@@ -124,6 +124,16 @@ namespace ThePinnacleOfLife.Tests
             Assert.Equal("你是**吗", masked);
             Assert.False(manager.CheckFilterWordAndReplace("好人", out string same, true, '*'));
             Assert.Equal("好人", same);
+            manager.CheckFilterWordAndReplace("笨蛋蛋", out masked, true, '*');
+            Assert.Equal("**蛋", masked);
+
+            // A word that another word starts: the longest word that ended is masked.
+            Assert.Null(ConfigMaskWords.LoadConfig("ID,MaskWord\n1,笨蛋\n2,笨蛋猪\n"));
+            new SensitiveWordManager().CheckFilterWordAndReplace("笨蛋猪", out masked, true, '*');
+            Assert.Equal("***", masked);
+            Assert.Null(ConfigMaskWords.LoadConfig("ID,MaskWord\n1,笨蛋\n2,笨蛋猪头\n"));
+            new SensitiveWordManager().CheckFilterWordAndReplace("笨蛋猪x", out masked, true, '*');
+            Assert.Equal("**猪x", masked);
         }
 
         [Fact]

@@ -235,8 +235,8 @@ namespace ThePinnacleOfLife
         #region 记录存取
         private void SaveRecord()
         {
-            // Open previews are cleared first, so a Preset cell is not written into the save.
-            ResetPreviewCells();
+            // Open previews are cleared first, so no Preset or Precycle cell is written into the save.
+            ResetPreviewFlags();
             PlayerRecordData saveData = new PlayerRecordData();
 
 

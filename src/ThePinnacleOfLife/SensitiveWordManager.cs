@@ -80,7 +80,7 @@ namespace ThePinnacleOfLife
         {
             // The map is built lazily on first check.
             if (!m_HasInitWordMap) InitializeWordMap();
-            bool flag = false;
+            int endLength = 0;
             int length = 0;
             Hashtable curMap = m_WordMap;
 
@@ -89,20 +89,17 @@ namespace ThePinnacleOfLife
                 char keyChar = txt[i];
                 Hashtable nextMap = (Hashtable)curMap[keyChar];
                 if (nextMap == null) break;
+                length++;
                 if ((int)nextMap["isEnd"] == 1)
                 {
-                    flag = true;
+                    endLength = length;
                 }
-                else
-                {
-                    curMap = nextMap;
-                }
-                length++;
+                curMap = nextMap;
             }
 
-            // Returns 0 when no word end was reached, so partial prefix matches are never masked.
-            if (!flag) length = 0;
-            return length;
+            // Returns the length of the longest word that ended, or 0 when none did, so partial
+            // prefix matches are never masked.
+            return endLength;
         }
 
         // 检查敏感词并处理敏感词

@@ -1,4 +1,4 @@
-// Stand-in for Unity's prefabs: reads a form layout in the text format of DESIGN.md, one object a
+// Stand-in for Unity's prefabs: reads a form layout in a text format, one object a
 // line, indented two spaces a level: `<name> [: <Component> ... <member>=<value> ...]`.
 using System;
 using System.Collections.Generic;
