@@ -104,6 +104,9 @@ public class ToggleItemsGroup : ItemBase
         else
         {
             // The replaced toggle is detached, but its on and off objects are left as they are.
+            // If it was the selected one, the selection is dropped, so selecting the key again
+            // turns the new toggle on.
+            if (curSelectToggle == mTogglesDic[key]) curSelectToggle = null;
             mTogglesDic[key].SetGroup(null);
             mTogglesDic[key] = toggleItem;
             mTogglesDic[key].SetGroup(this);
@@ -115,6 +118,8 @@ public class ToggleItemsGroup : ItemBase
         if (mTogglesDic.ContainsKey(key))
         {
 
+            // A removed selected toggle is no longer the selection, as in RemoveAllToggles.
+            if (curSelectToggle == mTogglesDic[key]) curSelectToggle = null;
             mTogglesDic[key].SetGroup(null);
             mTogglesDic.Remove(key);
         }

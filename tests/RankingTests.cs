@@ -103,15 +103,31 @@ namespace ThePinnacleOfLife.Tests
             Assert.Null(s.Host.Find(rows + "/12"));
 
             var content = (UnityEngine.RectTransform)s.Host.Find(rows).transform;
-            content.anchoredPosition = new UnityEngine.Vector2(0, 500);
-            s.Host.Find("MainGame/RankingUI/Scroll View").GetComponent<UnityEngine.UI.ScrollRect>().onValueChanged.Invoke(content.anchoredPosition);
+            void Scroll(float y)
+            {
+                content.anchoredPosition = new UnityEngine.Vector2(0, y);
+                s.Host.Find("MainGame/RankingUI/Scroll View").GetComponent<UnityEngine.UI.ScrollRect>().onValueChanged.Invoke(content.anchoredPosition);
+            }
+            Scroll(500);
             Assert.Null(s.Host.Find(rows + "/0"));
             Assert.Equal("No.16", s.TextAt(rows + "/15/Rank"));
             Assert.Equal("P15", s.TextAt(rows + "/15/Name"));
 
-            content.anchoredPosition = new UnityEngine.Vector2(0, 5000);
-            s.Host.Find("MainGame/RankingUI/Scroll View").GetComponent<UnityEngine.UI.ScrollRect>().onValueChanged.Invoke(content.anchoredPosition);
+            // Reopened where it was scrolled to, each cell shows the row it stands in.
+            s.Do("click MainGame/RankingUI/Close", "click MainGame/MainGameUI/AddBtn", "click MainGame/MainGameUI/FunctionWindow/Ranking", "wait 0.3");
+            Assert.Equal("No.16", s.TextAt(rows + "/15/Rank"));
+            Assert.Equal("P4", s.TextAt(rows + "/4/Name"));
+
+            // Back near the top, or to the top edge, in one change: every row up to the first comes back.
+            Scroll(50);
+            Assert.Equal("No.1", s.TextAt(rows + "/0/Rank"));
+            Scroll(500);
+            Scroll(0);
+            Assert.Equal("No.1", s.TextAt(rows + "/0/Rank"));
+
+            Scroll(5000);
             Assert.Equal(1100, content.anchoredPosition.y);
+            Assert.Equal("P19", s.TextAt(rows + "/19/Name"));
         }
 
         [Fact]

@@ -52,6 +52,7 @@ namespace ThePinnacleOfLife
                 // store.
                 LFConfigCore.RegConfigClearLayer(ConfigTypeRescList, clear_layer);
                 ConfigTypeRescList.Clear();
+                maxLevelDic.Clear();
                 for (int i = 0; i < data_list.Count; ++i) {
                     Dictionary<string, string> data = data_list[i];
                     ConfigTypeRescData configdatain = new ConfigTypeRescData();
@@ -70,8 +71,8 @@ namespace ThePinnacleOfLife
                     if (AddData(configdatain, configdatain.RescID) == false)
                         throw new System.Exception(string.Format("RescID={0} is repeated", configdatain.RescID));
 
-                    // maxLevelDic is never cleared here, so after a reload it still holds the
-                    // highest levels from earlier loads.
+                    // maxLevelDic is cleared with the table above, so it holds the highest levels
+                    // of this load only.
                     if (!maxLevelDic.ContainsKey(configdatain.Type)) {
                         maxLevelDic.Add(configdatain.Type, configdatain.LvID);
                     }
@@ -118,6 +119,7 @@ namespace ThePinnacleOfLife
         public static void Clear()
         {
             ConfigTypeRescList.Clear();
+            maxLevelDic.Clear();
         }
 
         /// <summary>

@@ -453,7 +453,7 @@ namespace ThePinnacleOfLife
                             Texture2D tempTexture = asset as Texture2D;
                             //通过sprite来显示图片
                             Sprite tempSprite = Sprite.Create(tempTexture, new Rect(0, 0, tempTexture.width, tempTexture.height), new Vector2(0, 0));
-                            tempCellBgSpriteDic.Add(configTypeData.TypeID, tempSprite);
+                            tempCellBgSpriteDic[configTypeData.TypeID] = tempSprite;
                             // The flag becomes true once the cached count reaches the number of
                             // loads requested so far. A failed load never adds an entry, so the
                             // flag stays false for that type.

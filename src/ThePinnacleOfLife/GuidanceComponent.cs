@@ -97,6 +97,7 @@ namespace ThePinnacleOfLife
         public void StopGuidance()
         {
             mIsDoGuideNow = false;
+            mShowGuideFlag = false;
 
             if (mGuidePanel != null)
             {

@@ -327,7 +327,6 @@ namespace ThePinnacleOfLife
                 anchoredPos.x = uiTransform.anchoredPosition.x;
                 anchoredPos.y = 0f;
                 uiTransform.anchoredPosition = anchoredPos;
-                return;
             }
             // 向上滑动检查矫正
             if (uiTransform.anchoredPosition.y > (uiTransform.sizeDelta.y - scrollTransform.sizeDelta.y))
@@ -335,11 +334,10 @@ namespace ThePinnacleOfLife
                 anchoredPos.x = uiTransform.anchoredPosition.x;
                 anchoredPos.y = (uiTransform.sizeDelta.y - scrollTransform.sizeDelta.y);
                 uiTransform.anchoredPosition = anchoredPos;
-                return;
             }
 
             // 判断当前Cell锚点是否超出当前滑动范围
-            int aa = Mathf.CeilToInt((uiTransform.anchoredPosition.y - (CellSize.y + Spacing.y + CellSize.y)) / (CellSize.y + Spacing.y)) + 1;
+            int aa = Mathf.Max(0, Mathf.CeilToInt((uiTransform.anchoredPosition.y - Padding - (CellSize.y + Spacing.y + CellSize.y)) / (CellSize.y + Spacing.y)) + 1);
 
 
             if (aa >= 0)
@@ -357,8 +355,8 @@ namespace ThePinnacleOfLife
                 }
                 else
                 {
-                    // Scrolling back up moves only one row per change event.
-                    if (showCell.ContainsKey(maxRow))
+                    // Scrolling back up moves rows from the bottom until the first row is aa.
+                    while (minRow > aa && showCell.ContainsKey(maxRow))
                     {
                         RefreshYPos(maxRow, false, cellDatas);
                     }
@@ -383,7 +381,6 @@ namespace ThePinnacleOfLife
                 anchoredPos.x = 0f;
                 anchoredPos.y = uiTransform.anchoredPosition.y;
                 uiTransform.anchoredPosition = anchoredPos;
-                return;
             }
             // 向左滑动列表检查矫正
             if (uiTransform.anchoredPosition.x < -(uiTransform.sizeDelta.x - scrollTransform.sizeDelta.x))
@@ -391,10 +388,9 @@ namespace ThePinnacleOfLife
                 anchoredPos.x = -(uiTransform.sizeDelta.x - scrollTransform.sizeDelta.x);
                 anchoredPos.y = uiTransform.anchoredPosition.y;
                 uiTransform.anchoredPosition = anchoredPos;
-                return;
             }
             // 判断当前Cell锚点是否超出当前滑动范围
-            int aa = Mathf.CeilToInt(((uiTransform.anchoredPosition.x) + (CellSize.x + Spacing.x + CellSize.x)) / (CellSize.x + Spacing.x) - 2);
+            int aa = Mathf.Min(0, Mathf.CeilToInt(((uiTransform.anchoredPosition.x) + Padding + (CellSize.x + Spacing.x + CellSize.x)) / (CellSize.x + Spacing.x) - 2));
             if (aa <= 0)
             {
                 tempCellArr = new GameObject[cellConstraintCount];
@@ -410,7 +406,7 @@ namespace ThePinnacleOfLife
                 }
                 else
                 {
-                    if (showCell.ContainsKey(maxRow))
+                    while (minRow > -aa && showCell.ContainsKey(maxRow))
                     {
                         RefreshXPos(maxRow, false, cellDatas);
                     }
@@ -422,16 +418,19 @@ namespace ThePinnacleOfLife
         // 设置列表项数据
         private void SetDatas()
         {
-            // Pool cell i is rebound to data index i, and cells past the count are hidden. The
-            // content is resized to the new count.
+            // Each cell is rebound to the data index of the row it stands in now, minRow up to
+            // maxRow, and cells past the count are hidden. The content is resized to the new count.
             SetContentSize(cellCount);
             for (int i = 0, imax = list_Cell.Count; i < imax; i++)
             {
-                list_Cell[i].SetActive(i < cellCount);
+                int index = minRow * cellConstraintCount + i;
+                GameObject cell = showCell[index / cellConstraintCount][i % cellConstraintCount];
+                cell.SetActive(index < cellCount);
 
-                if (i < cellCount)
+                if (index < cellCount)
                 {
-                    cellCallBack?.Invoke(list_Cell[i], i);
+                    cell.name = index.ToString();
+                    cellCallBack?.Invoke(cell, index);
 
                 }
             }

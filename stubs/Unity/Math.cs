@@ -105,6 +105,7 @@ namespace UnityEngine
     {
         public static int Max(int a, int b) => Math.Max(a, b);
         public static float Max(float a, float b) => Math.Max(a, b);
+        public static int Min(int a, int b) => Math.Min(a, b);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
     }
 
