@@ -73,8 +73,6 @@ namespace ThePinnacleOfLife
 
         private System.Action<GameObject, int> cellCallBack;
 
-        private GameObject tempCell;
-
 
         private void Awake()
         {
@@ -122,7 +120,7 @@ namespace ThePinnacleOfLife
                 GameObject[] _arr = new GameObject[cellConstraintCount];
                 for (int j = 0; j < cellConstraintCount; j++)
                 {
-                    uIPoolItem = Instantiate(mCellObj) as GameObject;
+                    uIPoolItem = Instantiate(mCellObj);
                     uIPoolItem.transform.SetParent(transform);
                     list_Cell.Add(uIPoolItem);
                     SetCellAnchors(uIPoolItem);
@@ -160,7 +158,7 @@ namespace ThePinnacleOfLife
 
             minRow = 0;
             // The last row index of the pool. For example, 9 cells with 3 per row give maxRow 2.
-            maxRow = (int)(_CreateRowCount / cellConstraintCount) - 1;
+            maxRow = _CreateRowCount / cellConstraintCount - 1;
         }
         #region 滑动列表容器设置
         // 设置滑动框方向
@@ -172,8 +170,8 @@ namespace ThePinnacleOfLife
                 return;
             }
 
-            mScrollView.horizontal = direction == Direction.Horizontal ? true : false;
-            mScrollView.vertical = direction == Direction.Vertical ? true : false;
+            mScrollView.horizontal = direction == Direction.Horizontal;
+            mScrollView.vertical = direction == Direction.Vertical;
         }
 
         // 设置滑动框父级容器尺寸
@@ -182,7 +180,7 @@ namespace ThePinnacleOfLife
             float w;
             float h;
             // Row count is ceil(count / per row): 7 items at 3 per row make 3 rows.
-            int i = Mathf.CeilToInt((float)cellCount / (float)(cellConstraintCount));
+            int i = Mathf.CeilToInt((float)cellCount / cellConstraintCount);
 
             w = Spacing.x * (i - 1);
             h = Spacing.y * (i - 1);
@@ -251,7 +249,7 @@ namespace ThePinnacleOfLife
                 {
                     tempCellArr[i].name = index.ToString();
 
-                    cellCallBack?.Invoke(tempCellArr[i], (int)index);
+                    cellCallBack?.Invoke(tempCellArr[i], index);
                 }
                 tempCellArr[i].SetActive(data.Count > index);
             }
@@ -290,7 +288,7 @@ namespace ThePinnacleOfLife
                 if (data.Count > (newRow * cellConstraintCount + i))
                 {
                     tempCellArr[i].name = index.ToString();
-                    cellCallBack?.Invoke(tempCellArr[i], (int)index);
+                    cellCallBack?.Invoke(tempCellArr[i], index);
                 }
                 tempCellArr[i].SetActive(data.Count > index);
             }
@@ -337,15 +335,14 @@ namespace ThePinnacleOfLife
             }
 
             // 判断当前Cell锚点是否超出当前滑动范围
-            int aa = Mathf.Max(0, Mathf.CeilToInt((uiTransform.anchoredPosition.y - Padding - (CellSize.y + Spacing.y + CellSize.y)) / (CellSize.y + Spacing.y)) + 1);
+            int firstRow = Mathf.Max(0, Mathf.CeilToInt((uiTransform.anchoredPosition.y - Padding - (CellSize.y + Spacing.y + CellSize.y)) / (CellSize.y + Spacing.y)) + 1);
 
 
-            if (aa >= 0)
+            if (firstRow >= 0)
             {
-                tempCellArr = new GameObject[cellConstraintCount];
-                if (minRow <= aa)
+                if (minRow <= firstRow)
                 {
-                    for (int i = minRow; i < aa; i++)
+                    for (int i = minRow; i < firstRow; i++)
                     {
                         if (showCell.ContainsKey(i))
                         {
@@ -355,8 +352,8 @@ namespace ThePinnacleOfLife
                 }
                 else
                 {
-                    // Scrolling back up moves rows from the bottom until the first row is aa.
-                    while (minRow > aa && showCell.ContainsKey(maxRow))
+                    // Scrolling back up moves rows from the bottom until the first row is firstRow.
+                    while (minRow > firstRow && showCell.ContainsKey(maxRow))
                     {
                         RefreshYPos(maxRow, false, cellDatas);
                     }
@@ -390,13 +387,12 @@ namespace ThePinnacleOfLife
                 uiTransform.anchoredPosition = anchoredPos;
             }
             // 判断当前Cell锚点是否超出当前滑动范围
-            int aa = Mathf.Min(0, Mathf.CeilToInt(((uiTransform.anchoredPosition.x) + Padding + (CellSize.x + Spacing.x + CellSize.x)) / (CellSize.x + Spacing.x) - 2));
-            if (aa <= 0)
+            int negatedFirstRow = Mathf.Min(0, Mathf.CeilToInt(((uiTransform.anchoredPosition.x) + Padding + (CellSize.x + Spacing.x + CellSize.x)) / (CellSize.x + Spacing.x) - 2));
+            if (negatedFirstRow <= 0)
             {
-                tempCellArr = new GameObject[cellConstraintCount];
-                if (minRow <= -aa)
+                if (minRow <= -negatedFirstRow)
                 {
-                    for (int i = minRow; i < -aa; i++)
+                    for (int i = minRow; i < -negatedFirstRow; i++)
                     {
                         if (showCell.ContainsKey(i))
                         {
@@ -406,7 +402,7 @@ namespace ThePinnacleOfLife
                 }
                 else
                 {
-                    while (minRow > -aa && showCell.ContainsKey(maxRow))
+                    while (minRow > -negatedFirstRow && showCell.ContainsKey(maxRow))
                     {
                         RefreshXPos(maxRow, false, cellDatas);
                     }
