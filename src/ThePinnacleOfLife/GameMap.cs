@@ -5,11 +5,11 @@ namespace ThePinnacleOfLife
 {
     public class GameMap
     {
-        private GameMapCell[][] mMapDic;
+        private GameMapCell[][] mMapCells;
         private readonly int mMapRowsCount;
         private readonly int mMapColsCount;
         private int firstLoveId = 0;
-        private int oppsiteSexId = 0;
+        private int oppositeSexId = 0;
 
         public int RowsCount => mMapRowsCount;
         public int ColsCount => mMapColsCount;
@@ -25,21 +25,21 @@ namespace ThePinnacleOfLife
             FirstLoveCell = null;
             OppositeSexCell = null;
 
-            mMapDic = new GameMapCell[RowsCount][];
+            mMapCells = new GameMapCell[RowsCount][];
             for (var rowIndex = 0; rowIndex < mMapRowsCount; rowIndex++)
             {
-                mMapDic[rowIndex] = new GameMapCell[mMapColsCount];
+                mMapCells[rowIndex] = new GameMapCell[mMapColsCount];
                 for (var colIndex = 0; colIndex < mMapColsCount; colIndex++)
                 {
-                    mMapDic[rowIndex][colIndex] = new GameMapCell(rowIndex, colIndex);
-                    mMapDic[rowIndex][colIndex].ResetMapCell();
+                    mMapCells[rowIndex][colIndex] = new GameMapCell(rowIndex, colIndex);
+                    mMapCells[rowIndex][colIndex].ResetMapCell();
                 }
             }
         }
 
         public GameMapCell FindCell(int rowIndex, int colIndex)
         {
-            if (mMapDic == null)
+            if (mMapCells == null)
             {
                 return null;
             }
@@ -49,7 +49,7 @@ namespace ThePinnacleOfLife
                 return null;
             }
 
-            return mMapDic[rowIndex][colIndex];
+            return mMapCells[rowIndex][colIndex];
         }
 
         public void ResetMateCells(GameMapCell mergedCell)
@@ -73,10 +73,10 @@ namespace ThePinnacleOfLife
         {
             for (var rowIndex = 0; rowIndex < mMapRowsCount; rowIndex++)
             {
-                mMapDic[rowIndex] = null;
+                mMapCells[rowIndex] = null;
             }
 
-            mMapDic = null;
+            mMapCells = null;
         }
 
         /// <summary>
@@ -107,13 +107,13 @@ namespace ThePinnacleOfLife
                 return false;
             }
 
-            var mergeTypeDate = ConfigTypes.GetData(typeData.Type);
-            if (mergeTypeDate == null)
+            var mergeTypeData = ConfigTypes.GetData(typeData.Type);
+            if (mergeTypeData == null)
             {
                 return false;
             }
 
-            var mergeType = (MergeType)mergeTypeDate.Function;
+            var mergeType = (MergeType)mergeTypeData.Function;
             if (mergeType == MergeType.None || mergeType == MergeType.Recycle || mergeType == MergeType.NoneMerge)
             {
                 return false;
@@ -131,7 +131,7 @@ namespace ThePinnacleOfLife
             }
             else if (mergeType == MergeType.EnsureMerge || mergeType == MergeType.AllMerge)
             {
-                var mergeTypeList = mergeTypeDate.Merge;
+                var mergeTypeList = mergeTypeData.Merge;
                 var mergeDic = new Dictionary<int, List<GameMapCell>>();
 
                 for (var i = 1; i <= 4; i++)
@@ -184,32 +184,32 @@ namespace ThePinnacleOfLife
         {
             ConfigTypeRescs.ForeachConfig((ConfigTypeRescData configTypeRescData) =>
             {
-                if (configTypeRescData.Type == 4)
+                if (configTypeRescData.Type == (int)CardType.Love)
                 {
                     firstLoveId = configTypeRescData.RescID;
                 }
 
-                if (configTypeRescData.Type == 5)
+                if (configTypeRescData.Type == (int)CardType.OppositeSex)
                 {
-                    oppsiteSexId = configTypeRescData.RescID;
+                    oppositeSexId = configTypeRescData.RescID;
                 }
 
                 return true;
             });
             var row1 = Random.Range(0, RowsCount);
             var row2 = RowsCount - row1 - 1;
-            var rowList = new List<int> { 1, ColsCount - 2 };
-            var rowIndex1 = rowList[Random.Range(0, rowList.Count)];
-            rowList.Remove(rowIndex1);
-            var rowIndex2 = rowList[0];
+            var colList = new List<int> { 1, ColsCount - 2 };
+            var colIndex1 = colList[Random.Range(0, colList.Count)];
+            colList.Remove(colIndex1);
+            var colIndex2 = colList[0];
 
-            FirstLoveCell = mMapDic[row1][rowIndex1];
+            FirstLoveCell = mMapCells[row1][colIndex1];
             FirstLoveCell.CurStatus = GameCellStatus.Placed;
             FirstLoveCell.ShowDataIndex = firstLoveId;
 
-            OppositeSexCell = mMapDic[row2][rowIndex2];
+            OppositeSexCell = mMapCells[row2][colIndex2];
             OppositeSexCell.CurStatus = GameCellStatus.Placed;
-            OppositeSexCell.ShowDataIndex = oppsiteSexId;
+            OppositeSexCell.ShowDataIndex = oppositeSexId;
         }
 
         /// <summary>
@@ -221,13 +221,13 @@ namespace ThePinnacleOfLife
             {
                 for (var j = 0; j < ColsCount; j++)
                 {
-                    if (mMapDic[i][j].ShowDataIndex == firstLoveId)
+                    if (mMapCells[i][j].ShowDataIndex == firstLoveId)
                     {
-                        FirstLoveCell = mMapDic[i][j];
+                        FirstLoveCell = mMapCells[i][j];
                     }
-                    else if (mMapDic[i][j].ShowDataIndex == oppsiteSexId)
+                    else if (mMapCells[i][j].ShowDataIndex == oppositeSexId)
                     {
-                        OppositeSexCell = mMapDic[i][j];
+                        OppositeSexCell = mMapCells[i][j];
                     }
                 }
             }
@@ -389,7 +389,7 @@ namespace ThePinnacleOfLife
             {
                 for (var j = 0; j < ColsCount; j++)
                 {
-                    if (mMapDic[i][j].CurStatus == GameCellStatus.Empty)
+                    if (mMapCells[i][j].CurStatus == GameCellStatus.Empty)
                     {
                         return false;
                     }
@@ -414,9 +414,9 @@ namespace ThePinnacleOfLife
             {
                 for (var j = 0; j < ColsCount; j++)
                 {
-                    if (mMapDic[i][j].CurStatus == GameCellStatus.Placed)
+                    if (mMapCells[i][j].CurStatus == GameCellStatus.Placed)
                     {
-                        var tempData = ConfigTypeRescs.GetData(mMapDic[i][j].ShowDataIndex);
+                        var tempData = ConfigTypeRescs.GetData(mMapCells[i][j].ShowDataIndex);
                         if (tempData.Type == type && tempData.LvID > maxLevel)
                         {
                             maxLevel = tempData.LvID;
@@ -442,9 +442,9 @@ namespace ThePinnacleOfLife
             {
                 for (var j = 0; j < ColsCount; j++)
                 {
-                    if (mMapDic[i][j].CurStatus == GameCellStatus.Empty)
+                    if (mMapCells[i][j].CurStatus == GameCellStatus.Empty)
                     {
-                        emptyMapCells.Add(mMapDic[i][j]);
+                        emptyMapCells.Add(mMapCells[i][j]);
                     }
                 }
             }
@@ -475,9 +475,9 @@ namespace ThePinnacleOfLife
             {
                 for (var j = 0; j < ColsCount; j++)
                 {
-                    if (mMapDic[i][j].CurStatus != GameCellStatus.Empty)
+                    if (mMapCells[i][j].CurStatus != GameCellStatus.Empty)
                     {
-                        gameMapCells.Add(mMapDic[i][j]);
+                        gameMapCells.Add(mMapCells[i][j]);
                     }
                 }
             }
