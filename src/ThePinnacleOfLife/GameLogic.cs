@@ -730,7 +730,6 @@ namespace ThePinnacleOfLife
             MergeType mergeType = (MergeType)configType.Function;
             if (mergeType == MergeType.EnsureMerge)
             {
-                var item = mGameUI.FindUIMapCellItem(mapCell);
                 Vector3 worldPos = GameEntry.UI.UICamera.WorldToScreenPoint(mGameUI.FindUIMapCellItem(mapCell).position);
                 if (mGameMap.CheckCanMerge(mapCell.RowIndex, mapCell.ColIndex, ref mCachedMergeCellList))
                 {
@@ -749,7 +748,7 @@ namespace ThePinnacleOfLife
                     }
                     // Multiplying is read in hundredths of a percent over a base of 10000. For
                     // example, 12500 gives (12500 - 10000) / 100 = 25, shown as a 25 % bonus.
-                    float augmentation = (propData.Multiplying - 10000) / (float)100;
+                    float augmentation = (propData.Multiplying - 10000) / 100f;
                     string outMessage = string.Format(OppositeSexMergeStr, configTypeRescData.GetName, propData.GetName, augmentation.ToString());
                     mCachedSelectCell = mapCell;
                     worldPos += new Vector3(0, 300f, 0);

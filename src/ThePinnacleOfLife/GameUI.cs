@@ -212,11 +212,9 @@ namespace ThePinnacleOfLife
         /// </summary>
         private void ReleaseMapCellEvent()
         {
-            int rowCount = mMapCellItems.Length;
-            for(int i=0,count= rowCount; i < count; ++i)
+            for(int i=0,count= mMapCellItems.Length; i < count; ++i)
             {
-                int colCount = mMapCellItems[i].Length;
-                for(int j=0,colCount2= colCount; j < colCount2; ++j)
+                for(int j=0,colCount= mMapCellItems[i].Length; j < colCount; ++j)
                 {
                     mMapCellItems[i][j].ReleaseEvent();
                 }
@@ -722,7 +720,7 @@ namespace ThePinnacleOfLife
                 mContentText.text = rescData.GetName;
 
                 //可合成的类型显示等级
-                if (typeData.Function == 1)
+                if (typeData.Function == (int)MergeType.BaseMerge)
                 {
                     mLevelText.gameObject.SetActive(true);
                     //如果是最高级，特殊表示，到达了最高级
@@ -793,10 +791,9 @@ namespace ThePinnacleOfLife
                 mPresetTweener.DOPause();
 
                 //合成预览的动画
-                var tempTrans = mContentImage.transform;
                 // This is a looping yoyo nudge of the icon from the cell centre. The end value is
                 // set for each preview in ShowMergePreview. It starts paused.
-                mMergePreviewTween = tempTrans.DOLocalMove(Vector3.zero, 0.5f);
+                mMergePreviewTween = mContentImage.transform.DOLocalMove(Vector3.zero, 0.5f);
                 mMergePreviewTween.SetLoops(-1, LoopType.Yoyo);
                 mMergePreviewTween.SetEase(Ease.InOutQuad);
                 mMergePreviewTween.Pause();

@@ -48,9 +48,9 @@ namespace ThePinnacleOfLife
                 text_name.text = (string)lfData["name"];
                 text_count.text = rankListData.rank_score.ToString();
 
-                // For any sex value other than 1 or 2, both icons are hidden.
-                img_man.gameObject.SetActive((int)lfData["sex"] == 1);
-                img_woman.gameObject.SetActive((int)lfData["sex"] == 2);
+                // For any sex value other than Male or Female, both icons are hidden.
+                img_man.gameObject.SetActive((int)lfData["sex"] == (int)PlayerAccountData.E_Sex.Male);
+                img_woman.gameObject.SetActive((int)lfData["sex"] == (int)PlayerAccountData.E_Sex.Female);
             }
         }
 
