@@ -17,7 +17,7 @@ public class IPCWriter
     {
         this.m_start = this.m_ptr = beginPtr;
         // m_end is one past the last byte: start 0x1000 with nsize 16 gives end 0x1010.
-        this.m_end = this.m_start + (intptr)nsize;
+        this.m_end = this.m_start + nsize;
     }
     public void Write(object val)
     {
@@ -29,7 +29,7 @@ public class IPCWriter
             // fDeleteOld is false, so whatever was at the target is not freed first. The value's
             // type must be marshalable, otherwise SizeOf throws.
             Marshal.StructureToPtr(val, m_ptr, false);
-            m_ptr = (intptr)(m_ptr + Marshal.SizeOf(val));
+            m_ptr += Marshal.SizeOf(val);
         }
     }
     public void Write(byte[] buffer)
@@ -39,7 +39,7 @@ public class IPCWriter
             if (m_ptr + buffer.Length > m_end)
                 throw new Exception("IPCWriter exception: write overflow.");
             Marshal.Copy(buffer, 0, m_ptr, buffer.Length);
-            m_ptr = (intptr)(m_ptr + buffer.Length);
+            m_ptr += buffer.Length;
         }
     }
     /// <summary>
@@ -52,7 +52,7 @@ public class IPCWriter
             if (m_ptr + count > m_end)
                 throw new Exception("IPCWriter exception: write overflow.");
             Marshal.Copy(buffer, index, m_ptr, count);
-            m_ptr = (intptr)(m_ptr + count);
+            m_ptr += count;
         }
     }
     /// <summary>
@@ -68,7 +68,7 @@ public class IPCWriter
             {
                 Marshal.WriteByte(m_ptr, i, buffer[index + i]);
             }
-            m_ptr = (intptr)(m_ptr + count);
+            m_ptr += count;
         }
     }
     public void Write(sbyte val)
@@ -76,35 +76,35 @@ public class IPCWriter
         if (m_ptr + Marshal.SizeOf(val) > m_end)
             throw new Exception("IPCWriter exception: write overflow.");
         Marshal.WriteByte(m_ptr, (byte)val);
-        m_ptr = (intptr)(m_ptr + Marshal.SizeOf(val));
+        m_ptr += Marshal.SizeOf(val);
     }
     public void Write(Int16 val)
     {
         if (m_ptr + Marshal.SizeOf(val) > m_end)
             throw new Exception("IPCWriter exception: write overflow.");
         Marshal.WriteInt16(m_ptr, val);
-        m_ptr = (intptr)(m_ptr + Marshal.SizeOf(val));
+        m_ptr += Marshal.SizeOf(val);
     }
     public void Write(Int32 val)
     {
         if (m_ptr + Marshal.SizeOf(val) > m_end)
             throw new Exception("IPCWriter exception: write overflow.");
         Marshal.WriteInt32(m_ptr, val);
-        m_ptr = (intptr)(m_ptr + Marshal.SizeOf(val));
+        m_ptr += Marshal.SizeOf(val);
     }
     public void Write(Int64 val)
     {
         if (m_ptr + Marshal.SizeOf(val) > m_end)
             throw new Exception("IPCWriter exception: write overflow.");
         Marshal.WriteInt64(m_ptr, val);
-        m_ptr = (intptr)(m_ptr + Marshal.SizeOf(val));
+        m_ptr += Marshal.SizeOf(val);
     }
     public void Write(byte val)
     {
         if (m_ptr + Marshal.SizeOf(val) > m_end)
             throw new Exception("IPCWriter exception: write overflow.");
         Marshal.WriteByte(m_ptr, val);
-        m_ptr = (intptr)(m_ptr + Marshal.SizeOf(val));
+        m_ptr += Marshal.SizeOf(val);
     }
     public void Write(UInt16 val)
     {
@@ -112,21 +112,21 @@ public class IPCWriter
             throw new Exception("IPCWriter exception: write overflow.");
         // The bits are reinterpreted, not converted: 65535 is stored as Int16 -1, bytes FF FF.
         Marshal.WriteInt16(m_ptr, BitConverter.ToInt16(BitConverter.GetBytes(val), 0));
-        m_ptr = (intptr)(m_ptr + Marshal.SizeOf(val));
+        m_ptr += Marshal.SizeOf(val);
     }
     public void Write(UInt32 val)
     {
         if (m_ptr + Marshal.SizeOf(val) > m_end)
             throw new Exception("IPCWriter exception: write overflow.");
         Marshal.WriteInt32(m_ptr, BitConverter.ToInt32(BitConverter.GetBytes(val), 0));
-        m_ptr = (intptr)(m_ptr + Marshal.SizeOf(val));
+        m_ptr += Marshal.SizeOf(val);
     }
     public void Write(UInt64 val)
     {
         if (m_ptr + Marshal.SizeOf(val) > m_end)
             throw new Exception("IPCWriter exception: write overflow.");
         Marshal.WriteInt64(m_ptr, BitConverter.ToInt64(BitConverter.GetBytes(val), 0));
-        m_ptr = (intptr)(m_ptr + Marshal.SizeOf(val));
+        m_ptr += Marshal.SizeOf(val);
     }
     /// <summary>
     /// Takes 4 or 8 bytes depending on the process pointer size.
@@ -136,7 +136,7 @@ public class IPCWriter
         if (m_ptr + Marshal.SizeOf(val) > m_end)
             throw new Exception("IPCWriter exception: write overflow.");
         Marshal.WriteIntPtr(m_ptr, val);
-        m_ptr = (intptr)(m_ptr + Marshal.SizeOf(val));
+        m_ptr += Marshal.SizeOf(val);
     }
     public intptr GetPtr()
     {
@@ -153,7 +153,7 @@ public class IPCWriter
         {
             case SeekOrigin.Begin:
                 {
-                    intptr tmp = this.m_start + (intptr)seeklen;
+                    intptr tmp = this.m_start + seeklen;
                     if ((long)tmp < (long)m_start || (long)tmp > (long)m_end)
                         throw new Exception("IPCWriter exception: seek out range.");
                     m_ptr = tmp;
@@ -161,7 +161,7 @@ public class IPCWriter
                 return this.m_ptr;
             case SeekOrigin.Current:
                 {
-                    intptr tmp = m_ptr + (intptr)seeklen;
+                    intptr tmp = m_ptr + seeklen;
                     if ((long)tmp < (long)m_start || (long)tmp > (long)m_end)
                         throw new Exception("IPCWriter exception: seek out range.");
                     m_ptr = tmp;
@@ -169,7 +169,7 @@ public class IPCWriter
                 return this.m_ptr;
             case SeekOrigin.End:
                 {
-                    intptr tmp = this.m_end + (intptr)seeklen;
+                    intptr tmp = this.m_end + seeklen;
                     if ((long)tmp < (long)m_start || (long)tmp > (long)m_end)
                         throw new Exception("IPCWriter exception: seek out range.");
                     m_ptr = tmp;

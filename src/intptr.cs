@@ -29,7 +29,8 @@ public struct intptr
     }
 
     /// <summary>
-    /// + and - return long, not intptr, so results must be cast back, as IPCWriter does.
+    /// + and - return long, not intptr; the implicit conversion from long turns a result back
+    /// into an intptr, as IPCWriter does.
     /// </summary>
     public static long operator +(intptr value1, intptr value2)
     {
