@@ -176,7 +176,7 @@ public class LFConfigCore
             throw new Exception("KEY\"" + key + "\"无法切割为数组，SplitStr.Length =" + SplitStr.Length);
 
         float[] v3 = new float[3];
-        for (int i = 0, ibas1 = 3; i < ibas1; i++)
+        for (int i = 0; i < v3.Length; i++)
         {
             if (!float.TryParse(SplitStr[i], out v3[i]))
             {

@@ -17,7 +17,7 @@ public class LFConfigTools
             throw new Exception("vec2Str\"" + vec2Str + "\"无法切割为数组，SplitStr.Length =" + SplitStr.Length);
 
         float[] vv2 = new float[2];
-        for (int i = 0, ibas1 = 2; i < ibas1; i++)
+        for (int i = 0; i < vv2.Length; i++)
         {
             if (!float.TryParse(SplitStr[i], out vv2[i]))
             {
@@ -39,7 +39,7 @@ public class LFConfigTools
             throw new Exception("vec3Str\"" + vec3Str + "\"无法切割为数组，SplitStr.Length =" + SplitStr.Length);
 
         float[] vv3 = new float[3];
-        for (int i = 0, ibas1 = 3; i < ibas1; i++)
+        for (int i = 0; i < vv3.Length; i++)
         {
             if (!float.TryParse(SplitStr[i], out vv3[i]))
             {

@@ -137,8 +137,7 @@ public static class Util
                 if (itemList.Count <= i)
                 {
                     //当itemList长度小于oldCount时再进行获取
-                    Transform trans = null;
-                    trans = conn.transform.GetChild(i).transform;                 
+                    Transform trans = conn.transform.GetChild(i);
                     item = new T();
                     trans.gameObject.SetActive(true);
                     item.RootTrans = trans;
