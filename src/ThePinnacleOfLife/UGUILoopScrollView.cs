@@ -352,7 +352,7 @@ namespace ThePinnacleOfLife
                 }
                 else
                 {
-                    // Scrolling back up moves rows from the bottom until the first row is firstRow.
+                    // Scrolling back up moves rows from the bottom until minRow is firstRow.
                     while (minRow > firstRow && showCell.ContainsKey(maxRow))
                     {
                         RefreshYPos(maxRow, false, cellDatas);
